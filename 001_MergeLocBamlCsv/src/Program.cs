@@ -33,11 +33,10 @@ namespace MergeLocBamlCsv
                 Console.WriteLine("The file could not be read:");
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
+                return;
             }
             try
             {
-                // Runs even if parsing failed; with a null dictionary the first translatable line
-                // throws, after the translated file has already been truncated.
                 MergeOriginalAndNew(args[0], args[1], languageParts);
             }
             catch (Exception e)
@@ -104,11 +103,11 @@ namespace MergeLocBamlCsv
                  File.SetAttributes(fileMerge, att);
             }
 
-            // Opening with append false truncates the translated file before the new file is read,
-            // so its old content survives only in languageParts.
-            using (StreamWriter translatedFile = new StreamWriter(fileMerge, false, System.Text.Encoding.Unicode))
+            // The new file is opened first, so a missing one leaves the translated file as it was;
+            // opening that with append false truncates it, so its old content survives only in languageParts.
+            using (StreamReader newFile = new StreamReader(fileOriginal))
             {
-                using (StreamReader newFile = new StreamReader(fileOriginal))
+                using (StreamWriter translatedFile = new StreamWriter(fileMerge, false, System.Text.Encoding.Unicode))
                 {
                     string line;
                     while ((line = newFile.ReadLine()) != null)

@@ -29,6 +29,7 @@ namespace StripLocBamlCsv
                 Console.WriteLine("The file could not be read:");
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
+                return;
             }
             try
             {

@@ -102,6 +102,30 @@ namespace LocBamlCsvTests
         }
 
         [Fact]
+        public void ReadErrorStopsBeforeAnyFileIsWritten()
+        {
+            string row = Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden";
+            string translated = Write("de.csv", row);
+            string repeated = Write("twice.csv", row, row);
+            string parsed = Write("new.csv", Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Login");
+            byte[] translatedBefore = File.ReadAllBytes(translated);
+            byte[] repeatedBefore = File.ReadAllBytes(repeated);
+            string missing = Path.Combine(_folder, "missing.csv");
+
+            Assert.Contains("The file could not be merged:", Run("MergeLocBamlCsv", translated, missing));
+            Assert.Equal(translatedBefore, File.ReadAllBytes(translated));
+
+            string output = Run("MergeLocBamlCsv", repeated, parsed);
+            Assert.Contains("The file could not be read:", output);
+            Assert.DoesNotContain("The file could not be merged:", output);
+            Assert.Equal(repeatedBefore, File.ReadAllBytes(repeated));
+
+            output = Run("StripLocBamlCsv", missing);
+            Assert.Contains("The file could not be read:", output);
+            Assert.DoesNotContain("The file could not be written:", output);
+        }
+
+        [Fact]
         public void TooFewArgumentsPrintUsageAndTouchNoFile()
         {
             string csv = Write("de.csv", Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden");

@@ -13,6 +13,7 @@ namespace LocBamlCsvTests
     {
         const string Dialog = "WpfLocalize.g.resources:dialoglogin.baml,";
         const string Strings = "WpfLocalize.g.resources:stringresources.baml,";
+        const string TranslatedLogin = Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden";
 
         readonly string _folder = Directory.CreateTempSubdirectory("locbamlcsv").FullName;
 
@@ -77,9 +78,8 @@ namespace LocBamlCsvTests
         [Fact]
         public void MergeCarriesTranslationsIntoTheNewCsv()
         {
-            string translated = Write("de.csv",
-                Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden",
-                Strings + "Congratulations:System.String.$Content,Text,True,True,,\"Glückwunsch, Sie sind angemeldet.\"");
+            string congratulations = Strings + "Congratulations:System.String.$Content,Text,True,True,,\"Glückwunsch, Sie sind angemeldet.\"";
+            string translated = Write("de.csv", TranslatedLogin, congratulations);
             string width = Dialog + "btLogin:System.Windows.Controls.Button.Width,None,True,True,,75";
             string cancel = Dialog + "btCancel:System.Windows.Controls.Button.Content,Button,True,True,,Cancel";
             string parsed = Write("new.csv",
@@ -91,22 +91,15 @@ namespace LocBamlCsvTests
 
             string output = Run("MergeLocBamlCsv", translated, parsed);
 
-            Assert.Equal(new[]
-            {
-                Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden",
-                width,
-                Strings + "Congratulations:System.String.$Content,Text,True,True,,\"Glückwunsch, Sie sind angemeldet.\"",
-                cancel,
-            }, ReadRewritten(translated));
+            Assert.Equal(new[] { TranslatedLogin, width, congratulations, cancel }, ReadRewritten(translated));
             Assert.Contains("No tranlsation found for 'Cancel'.", output);
         }
 
         [Fact]
         public void ReadErrorStopsBeforeAnyFileIsWritten()
         {
-            string row = Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden";
-            string translated = Write("de.csv", row);
-            string repeated = Write("twice.csv", row, row);
+            string translated = Write("de.csv", TranslatedLogin);
+            string repeated = Write("twice.csv", TranslatedLogin, TranslatedLogin);
             string parsed = Write("new.csv", Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Login");
             byte[] translatedBefore = File.ReadAllBytes(translated);
             byte[] repeatedBefore = File.ReadAllBytes(repeated);
@@ -128,7 +121,7 @@ namespace LocBamlCsvTests
         [Fact]
         public void TooFewArgumentsPrintUsageAndTouchNoFile()
         {
-            string csv = Write("de.csv", Dialog + "btLogin:System.Windows.Controls.Button.Content,Button,True,True,,Anmelden");
+            string csv = Write("de.csv", TranslatedLogin);
             byte[] before = File.ReadAllBytes(csv);
 
             Assert.Contains("Usage: MergeLocBamlCsv", Run("MergeLocBamlCsv", csv));

@@ -43,6 +43,9 @@ namespace WpfLocalize
         lastPosition.Y = win.Top;
 
       } while (!dialogResult.GetValueOrDefault() || !dialogResult.HasValue);
+
+      // After login, closing the main window (StartupUri) in any way ends the app.
+      this.ShutdownMode = ShutdownMode.OnLastWindowClose;
     }
   }
 }

@@ -17,7 +17,6 @@ namespace WpfLocalize
     private void btClose_Click( object sender, RoutedEventArgs e )
     {
       this.Close();
-      // App uses OnExplicitShutdown, so closing this window alone would leave the process running.
       System.Windows.Application.Current.Shutdown();
     }
   }

@@ -50,10 +50,10 @@ namespace MergeLocBamlCsv
         static Dictionary<string, string> ParseOriginal(string fileOriginal)
         {
             Dictionary<string, string> relation = new Dictionary<string, string>();
-            using(StreamReader newFile = new StreamReader(fileOriginal))
+            using(StreamReader reader = new StreamReader(fileOriginal))
             {
                 string line;
-                while((line = newFile.ReadLine()) != null)
+                while((line = reader.ReadLine()) != null)
                 {
                     // Limit of 7 keeps any commas inside the text column together in parts[6];
                     // lines with fewer than 7 fields are skipped, so multi-line entries are never
@@ -75,8 +75,8 @@ namespace MergeLocBamlCsv
 
         private static bool IsTranslatableLine(string[] parts)
         {
-            string[] parts_ = parts[1].Split(new char[] { '.' });
-            string lastPart = parts_[parts_.Length - 1];
+            string[] keyParts = parts[1].Split(new char[] { '.' });
+            string lastPart = keyParts[keyParts.Length - 1];
             // && binds tighter than ||, so any key ending in ".Image.Source" counts as
             // translatable even if the flags are false or the text is empty.
             return string.Compare(parts[3], "true", true) == 0 // comment visible
@@ -89,25 +89,25 @@ namespace MergeLocBamlCsv
         }
 
         /// <summary>
-        /// Overwrites fileMerge with a copy of fileOriginal where translatable entries take their
+        /// Overwrites fileTranslated with a copy of fileNew where translatable entries take their
         /// text from languageParts; every other line is copied unchanged.
         /// </summary>
-        static void MergeOriginalAndNew(string fileMerge, string fileOriginal, Dictionary<string, string> languageParts)
+        static void MergeOriginalAndNew(string fileTranslated, string fileNew, Dictionary<string, string> languageParts)
         {
             // readonly?
-            FileAttributes att =  File.GetAttributes(fileMerge);
+            FileAttributes att =  File.GetAttributes(fileTranslated);
             if((att & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
                  // Subtraction is only reached when the flag is set, so it clears just that bit.
                  att -= FileAttributes.ReadOnly;
-                 File.SetAttributes(fileMerge, att);
+                 File.SetAttributes(fileTranslated, att);
             }
 
             // The new file is opened first, so a missing one leaves the translated file as it was;
             // opening that with append false truncates it, so its old content survives only in languageParts.
-            using (StreamReader newFile = new StreamReader(fileOriginal))
+            using (StreamReader newFile = new StreamReader(fileNew))
             {
-                using (StreamWriter translatedFile = new StreamWriter(fileMerge, false, System.Text.Encoding.Unicode))
+                using (StreamWriter translatedFile = new StreamWriter(fileTranslated, false, System.Text.Encoding.Unicode))
                 {
                     string line;
                     while ((line = newFile.ReadLine()) != null)
